@@ -56,9 +56,7 @@ namespace DSTXFramework
             try
             {
                 com.isSub = true;
-                // The check uses the name as given but the key is lower-cased, so a mixed-case
-                // duplicate gets past the check and Add throws, which the catch below logs.
-                if (!subCommands.ContainsKey(com.name))
+                if (!subCommands.ContainsKey(com.name.ToLower()))
                 {
                     subCommands.Add(com.name.ToLower(), com);
                     logger.Success("Registered subcommand " + com.name);

@@ -36,9 +36,7 @@ namespace DSTXFramework
             }
             else
             {
-                // This lookup uses name without lower-casing, so a duplicate that differs only in
-                // case throws KeyNotFoundException here.
-                logger.Error("Can't override "+publicCommands[name].parent.name + "'s "+ publicCommands[name].name + " command");
+                logger.Error("Can't override "+publicCommands[name.ToLower()].parent.name + "'s "+ publicCommands[name.ToLower()].name + " command");
             }
         }
 

@@ -36,9 +36,7 @@ namespace DSTXFramework
                 {
                     if (Locale.list[locale.ToLower()].ContainsKey(str.ToLower()))
                     {
-                        // Reads with the original-case keys; if they differ from the stored
-                        // lower-case ones, this throws.
-                        Logger.root.Warning("Replaced locale string " + Locale.list[locale][str] + " with " + list[locale][str]);
+                        Logger.root.Warning("Replaced locale string " + Locale.list[locale.ToLower()][str.ToLower()] + " with " + list[locale][str]);
                         Locale.list[locale.ToLower()].Remove(str.ToLower());
                     }
                     Locale.list[locale.ToLower()].Add(str.ToLower(), list[locale][str]);

@@ -135,7 +135,7 @@ namespace DSTXFramework
             logger.Log("Loading modules:");
 
             //assembly:
-            string[] assemblyFiles = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory+"modules\\","*.dll");
+            string[] assemblyFiles = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "modules"),"*.dll");
             string[] assemblyFileNames = new string[assemblyFiles.Length];
             for(int i = 0; i < assemblyFiles.Length; i++)
             {

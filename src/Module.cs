@@ -38,8 +38,8 @@ namespace DSTXFramework
         /// </summary>
         /// <param name="name">Name of your module, for identification, no need in using it</param>
         public Module(string name) : base(name, MainClass.instance) {
-            // Relative path with Windows separators, resolved from the working directory.
-            this.dataDirectory = "modules\\" + name + "\\"; 
+            // Relative path with the platform's separators, resolved from the working directory.
+            this.dataDirectory = Path.Combine("modules", name) + Path.DirectorySeparatorChar;
             // A module's strings replace earlier ones with the same key, since modules load in
             // order.
             if (File.Exists(this.dataDirectory + "locale.json")) { Locale.addStrings(JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(this.dataDirectory + "locale.json"))); }
