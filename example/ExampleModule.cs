@@ -2,6 +2,7 @@ using Discord.WebSocket;
 using DSTXFramework;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -14,9 +15,9 @@ namespace Example
     {
         public ExampleModule() : base("Example")
         {
-            SayCommand say = new SayCommand(this);
-            addChatCommand(say);
-            say.addSubCommand(new ReverseCommand(say));
+            SumCommand sum = new SumCommand(this);
+            addChatCommand(sum);
+            sum.addSubCommand(new AverageCommand(sum));
             Notes notes = new Notes(this);
             addChatCommand(new NoteCommand(this, notes));
             addCommand(new UpperCommand(this));
@@ -25,38 +26,38 @@ namespace Example
     }
 
     /// <summary>
-    /// ".say 3 hi" answers "hi hi hi"; also ".echo".
+    /// ".sum 1 2 3" answers "Sum: 6"; also ".add".
     /// </summary>
-    public class SayCommand : ChatCommand
+    public class SumCommand : ChatCommand
     {
-        public SayCommand(Item parent) : base("say", parent)
+        public SumCommand(Item parent) : base("sum", parent)
         {
-            aliases.Add("echo");
-            requiredArgs = 2;
+            aliases.Add("add");
+            requiredArgs = 1;
         }
         public override void run(SocketMessage message, string[] args)
         {
-            if (!int.TryParse(args[0], out int times) || times < 1 || times > 5)
-            {
-                throw new ChatCommandException(Locale.format(message, "Example.say.badTimes", args[0]));
-            }
-            string text = string.Join(" ", args.Skip(1));
-            message.Channel.SendMessageAsync(string.Join(" ", Enumerable.Repeat(text, times)));
+            message.Channel.SendMessageAsync(Locale.format(message, "Example.sum.reply", numbers(message, args).Sum().ToString(CultureInfo.InvariantCulture)));
+        }
+        public static decimal[] numbers(SocketMessage message, string[] args)
+        {
+            return args.Select(arg => decimal.TryParse(arg, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal number)
+                ? number : throw new ChatCommandException(Locale.format(message, "Example.notNumber", arg))).ToArray();
         }
     }
 
     /// <summary>
-    /// ".say reverse abc" answers "cba".
+    /// ".sum avg 1 2" answers "Average: 1.5".
     /// </summary>
-    public class ReverseCommand : ChatCommand
+    public class AverageCommand : ChatCommand
     {
-        public ReverseCommand(Item parent) : base("reverse", parent)
+        public AverageCommand(Item parent) : base("avg", parent)
         {
             requiredArgs = 1;
         }
         public override void run(SocketMessage message, string[] args)
         {
-            message.Channel.SendMessageAsync(new string(string.Join(" ", args).Reverse().ToArray()));
+            message.Channel.SendMessageAsync(Locale.format(message, "Example.sum.avg.reply", SumCommand.numbers(message, args).Average().ToString(CultureInfo.InvariantCulture)));
         }
     }
 

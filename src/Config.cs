@@ -14,5 +14,9 @@ namespace DSTXFramework
         /// </summary>
         public ulong[] ownerRoles;
         public ulong[] owners;
+        /// <summary>
+        /// Base URL of Discord's REST API, e.g. "http://127.0.0.1:5005/api/v10/"; Discord's own when unset.
+        /// </summary>
+        public string apiUrl;
     }
 }

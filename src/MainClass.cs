@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using Discord;
+using Discord.Net.Rest;
 using Discord.WebSocket;
 using Newtonsoft.Json;
 using System.Linq;
@@ -66,9 +67,19 @@ namespace DSTXFramework
             // locale.json must exist in the working directory or startup throws.
             Locale.addStrings(JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText("locale.json")));
             Console.OutputEncoding = System.Text.Encoding.UTF8;
+
+            //check if config exists
+            if (File.Exists("config.json")) { Item.config = JsonConvert.DeserializeObject<Config>(File.ReadAllText("config.json")); }
+            else { File.Create("config.json"); }
+
             // Replaces the client made by the field initializer; the handlers are attached to this
             // new one.
-            client = new DiscordSocketClient();
+            string apiUrl = Item.config?.apiUrl;
+            client = new DiscordSocketClient(new DiscordSocketConfig()
+            {
+                GatewayIntents = GatewayIntents.AllUnprivileged | GatewayIntents.MessageContent,
+                RestClientProvider = apiUrl == null ? DefaultRestClientProvider.Instance : url => DefaultRestClientProvider.Create()(apiUrl)
+            });
             client.Log += LogAsync;
             client.Ready += async () => {
             };
@@ -127,10 +138,6 @@ namespace DSTXFramework
         {
             logger.Log(info + " started");
             logger.Log("Initializing client...");
-
-            //check if config exists
-            if (File.Exists("config.json")) { Item.config = JsonConvert.DeserializeObject<Config>(File.ReadAllText("config.json")); }
-            else { File.Create("config.json"); }
 
             logger.Log("Loading modules:");
 
