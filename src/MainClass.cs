@@ -31,7 +31,7 @@ namespace DSTXFramework
         /// </summary>
         public readonly static string[] authors = new string[] { "__torteria" };
         /// <summary>
-        /// Windows only; the handler catches console close events.
+        /// Windows' kernel32; on Linux the build puts the stand-in from stubs/kernel32 beside the program.
         /// </summary>
         [DllImport("kernel32.dll", SetLastError = true)]
         static extern bool SetConsoleCtrlHandler(ConsoleEventDelegate callback, bool add);
@@ -53,7 +53,11 @@ namespace DSTXFramework
         private static ConsoleEventDelegate handler; 
 
         private static void Main(string[] args)
-            => new MainClass().MainAsync(args).GetAwaiter().GetResult();
+        {
+            handler = new ConsoleEventDelegate(ConsoleEventCallback);
+            SetConsoleCtrlHandler(handler, true);
+            new MainClass().MainAsync(args).GetAwaiter().GetResult();
+        }
         // NOT TO BE USED
         public MainClass() : base("DSTX", null)
         {
@@ -213,6 +217,15 @@ namespace DSTXFramework
                         command.prerun(arg, args.ToArray());
                         return;
                     }
+                }
+            }
+            // Command: "/name" matched against the lower-cased names commands register under
+            if (arg.Content.StartsWith("/"))
+            {
+                List<string> args = new List<string>(arg.Content.Split(" "));
+                if (Command.publicCommands.ContainsKey(args[0].Substring(1).ToLower()))
+                {
+                    Command.publicCommands[args[0].Substring(1).ToLower()].prerun(arg, args.ToArray());
                 }
             }
             
