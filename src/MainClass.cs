@@ -223,9 +223,9 @@ namespace DSTXFramework
             if (arg.Content.StartsWith("/"))
             {
                 List<string> args = new List<string>(arg.Content.Split(" "));
-                if (Command.publicCommands.ContainsKey(args[0].Substring(1).ToLower()))
+                if (Command.publicCommands.TryGetValue(args[0].Substring(1).ToLower(), out Command command))
                 {
-                    Command.publicCommands[args[0].Substring(1).ToLower()].prerun(arg, args.ToArray());
+                    command.prerun(arg, args.ToArray());
                 }
             }
             

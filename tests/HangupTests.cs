@@ -17,7 +17,7 @@ namespace DSTXFramework.Tests
             string programDll = ProgramFixture.Metadata("ProgramDll");
             string work = Directory.CreateTempSubdirectory().FullName;
             File.Copy(Path.Combine(Path.GetDirectoryName(programDll), "locale.json"), Path.Combine(work, "locale.json"));
-            File.WriteAllText(Path.Combine(work, "config.json"), ProgramFixture.Config(program.ApiUrl));
+            File.WriteAllText(Path.Combine(work, "config.json"), program.Config);
             var started = new ManualResetEventSlim();
             string output = "";
             var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{programDll}\"")
@@ -35,7 +35,7 @@ namespace DSTXFramework.Tests
                 Assert.True(started.Wait(30000), "the program did not start");
                 Process.Start("kill", $"-HUP {process.Id}").WaitForExit();
                 Assert.True(process.WaitForExit(15000), "the program did not end");
-                process.WaitForExit();
+                process.WaitForExit(); // without a timeout, it also waits for the redirected output to end
                 Assert.True(File.Exists(Path.Combine(work, "modules", "Example", "notes.txt")));
                 lock (started) { Assert.Contains("[DSTX] Closing application", output); }
             }

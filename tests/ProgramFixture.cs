@@ -48,7 +48,7 @@ namespace DSTXFramework.Tests
             Assert.True(stubLines.TryTake(out string listening, 30000), "the stand-in did not start");
 
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            File.WriteAllText("config.json", Config(ApiUrl));
+            File.WriteAllText("config.json", Config);
             // A DLL without a Module type, which the program must skip.
             File.Copy(typeof(Newtonsoft.Json.JsonConvert).Assembly.Location, Path.Combine("modules", "NotAModule.dll"), true);
             console = TextWriter.Synchronized(new StringWriter(output));
@@ -58,9 +58,9 @@ namespace DSTXFramework.Tests
             for (int i = 0; i < 300 && !(Output.Contains("[DSTX] Ready") && Output.Contains("[ready] Ready in 1 guild(s)")); i++) { Thread.Sleep(100); }
         }
 
-        public static string Config(string apiUrl) =>
-            "{ \"tokenBot\": \"MTAwMDAwMDAwMDAwMDAwMDAx.AAAAAA.abcdefghijklmnopqrstuvwxyz0\", \"prefix\": \".\", \"owners\": [" + HumanId + "]"
-            + ", \"apiUrl\": \"" + apiUrl + "\" }";
+        /// <summary>config.json for a program that connects to this stand-in.</summary>
+        public string Config =>
+            "{ \"tokenBot\": \"MTAwMDAwMDAwMDAwMDAwMDAx.AAAAAA.abcdefghijklmnopqrstuvwxyz0\", \"prefix\": \".\", \"owners\": [" + HumanId + "], \"apiUrl\": \"" + ApiUrl + "\" }";
 
         /// <summary>What the program printed so far.</summary>
         public string Output

@@ -4,7 +4,6 @@
 // message the bot sends is printed on standard output.
 using System.Net.WebSockets;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 string port = args.Length > 0 ? args[0] : "5005";
