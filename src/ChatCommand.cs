@@ -35,8 +35,8 @@ namespace DSTXFramework
         /// <param name="parent">Parent module</param>
         public ChatCommand(string name, Item parent) : base(name, parent)
         {
-            // isSub is still false while the constructor runs, because addSubCommand sets it
-            // afterwards, so every ChatCommand, subcommands included, lands in publicCCommands.
+            // A subcommand's parent is its ChatCommand; only the others land in publicCCommands.
+            isSub = parent is ChatCommand;
             if (!isSub)
             {
                 // The first command registered under a lower-cased name wins; a later duplicate is
@@ -160,12 +160,12 @@ namespace DSTXFramework
                 Item currParent = this;
                 usageText = "." + currParent.name;
                 // Builds a dotted locale key from the parent chain; the loop stops once the parent
-                // of the current item is MainClass.
+                // of the current item is MainClass, or at MainClass itself.
                 do
                 {
-                    currParent = parent;
+                    currParent = currParent.parent;
                     usageText = "." + currParent.name + usageText;
-                } while (currParent.parent.name != MainClass.instance.name);
+                } while (currParent.parent != null && currParent.parent.name != MainClass.instance.name);
                 // Drops the leading dot and turns the spaces in sub into dots, e.g. "mod.say" plus
                 // " add" becomes "mod.say.add.Usage".
                 usageText = usageText.Substring(1, usageText.Length-1) + sub.Replace(" ", ".").ToLower() + ".Usage";

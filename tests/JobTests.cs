@@ -1,3 +1,4 @@
+using Discord.WebSocket;
 using System.Collections.Generic;
 using Xunit;
 
@@ -25,6 +26,14 @@ namespace DSTXFramework.Tests
         {
             Assert.Equal("Sum: 2", program.Reply(".ADD 1 1"));
             Assert.Equal("Average: 1.5", program.Reply(".Sum avg 1 2"));
+            program.Send(".avg 1 2");
+            Assert.Equal("Sum: 1", program.Reply(".sum 1"));
+        }
+
+        private class DeepCommand : ChatCommand
+        {
+            public DeepCommand(Item parent) : base("deep", parent) { requiredArgs = 1; }
+            public override void run(SocketMessage message, string[] args) { }
         }
 
         [Fact]
@@ -32,6 +41,9 @@ namespace DSTXFramework.Tests
         {
             Assert.Equal("embed: Error: Usage: .sum <number> [number ...]", program.Reply(".sum"));
             Assert.Equal("embed: Error: Usage: .sum avg <number> [number ...]", program.Reply(".sum avg"));
+            new DeepCommand(new Item("group", Module.publicModules["Example"]));
+            Locale.addStrings(new Dictionary<string, Dictionary<string, string>> { ["English"] = new Dictionary<string, string> { ["Example.group.deep.Usage"] = "<word>" } });
+            Assert.Equal("embed: Error: Usage: .deep <word>", program.Reply(".deep"));
             Assert.Equal("embed: Error: \"x\" is not a number", program.Reply(".sum 1 x"));
             Assert.Equal("embed: Error: An unknown error has occurred", program.Reply(".sum 79228162514264337593543950335 1"));
             Assert.Contains("at Example.SumCommand.run", program.Output);
