@@ -182,7 +182,7 @@ namespace DSTXFramework
             Console.ForegroundColor = ConsoleColor.Gray;
             Console.WriteLine();
             // Splits the header into chunks that fit the window width less the "  | " margin.
-            List<string> lines = ("  | " + arg.Author.Username + "#" + arg.Author.Discriminator + " <@" + arg.Author.Id + "> sent message in #" + (arg.Channel as IChannel).Name + ":").Select((c, i) => new { letter = c, group = i / (Console.WindowWidth - 5) }).GroupBy(l => l.group, l => l.letter).Select(g => string.Join("", g)).ToList();
+            List<string> lines = ("  | " + arg.Author.Username + "#" + arg.Author.Discriminator + " <@" + arg.Author.Id + "> sent message in #" + arg.Channel.Name + ":").Select((c, i) => new { letter = c, group = i / (Console.WindowWidth - 5) }).GroupBy(l => l.group, l => l.letter).Select(g => string.Join("", g)).ToList();
             Console.Out.WriteLine(string.Join("\n  | ", lines.ToArray()));
             string content = arg.Content;
             string attachments = "";
